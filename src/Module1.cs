@@ -8,6 +8,13 @@ internal static class Module1
 
     private static Dictionary<string, Assembly> assemblies;
 
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Initialize()
+    {
+        assemblies = new Dictionary<string, Assembly>();
+        AppDomain.CurrentDomain.AssemblyResolve += OnResolveAssembly;
+    }
+
     private static Assembly OnResolveAssembly(object sender, ResolveEventArgs args)
     {
         string resourceName = "Vitevic.EmbeddedAssembly." + new AssemblyName(args.Name).Name + ".dll";
@@ -35,4 +42,10 @@ internal static class Module1
     }
 
 
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }

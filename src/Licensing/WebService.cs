@@ -21,7 +21,7 @@ namespace Licensing
         private const string AppId = "APP_ID_PLACEHOLDER";
         private const string ClientId = "CLIENT_ID_PLACEHOLDER";
         private const string LicensingId = "LICENSING_ID_PLACEHOLDER";
-        private const string ApiUrl = "http://license.example/v1/";
+        private static string ApiUrl { get { return Environment.GetEnvironmentVariable("LICENSE_API_URL") ?? "http://license.example/v1/"; } }
         private const string Module = "WebService";
 
         public static ResponseSet Activate(string fingerprint, string location, string device, string licenseKey, string tag)
@@ -121,7 +121,7 @@ namespace Licensing
                 response.Success = false;
                 RestClient client = new RestClient(ApiUrl);
                 request.Timeout = 15000;
-                RestResponse<ResponseSet> response2 = client.Execute<ResponseSet>(request);
+                IRestResponse<ResponseSet> response2 = client.Execute<ResponseSet>(request);
                 Console.WriteLine("Request Sent");
                 if (response2.Data != null)
                 {
