@@ -16,14 +16,16 @@ namespace LicenseServer
 
         public static void Main(string[] args)
         {
+            string prefix = args.Length > 0 ? args[0] : "http://localhost:8085/v1/";
+            string root = new Uri(prefix).AbsolutePath;
             var listener = new HttpListener();
-            listener.Prefixes.Add(args.Length > 0 ? args[0] : "http://localhost:8085/v1/");
+            listener.Prefixes.Add(prefix);
             listener.Start();
-            Console.WriteLine("Licence server stand-in listening on " + listener.Prefixes.First());
+            Console.WriteLine("Licence server stand-in listening on " + prefix);
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
-                string path = context.Request.Url.AbsolutePath.Substring(new Uri(listener.Prefixes.First()).AbsolutePath.Length).Trim('/');
+                string path = context.Request.Url.AbsolutePath.Substring(root.Length).Trim('/');
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                 var form = HttpUtility.ParseQueryString(body);
                 string answer = null;
