@@ -140,14 +140,10 @@ namespace Licensing
 
         public bool TestPaidTampering(string activationLocation, string settingsLocation)
         {
-            bool lmatch = false;
-            bool fmatch = false;
+            bool activationMatch = LocationHash.CompareTo(activationLocation) == 0;
+            bool settingsMatch = LocationHash.CompareTo(settingsLocation) == 0;
 
-
-            lmatch = LocationHash.CompareTo(activationLocation) == 0;
-            fmatch = LocationHash.CompareTo(settingsLocation) == 0;
-
-            if (lmatch && fmatch)
+            if (activationMatch && settingsMatch)
             {
                 return true;
             }
@@ -157,7 +153,7 @@ namespace Licensing
             Severity = SeverityLevel.Error,
             EntryType = LogEntryType.Infrastructure,
             Id = "100",
-            Message = String.Format("Activation: {0}  Settings: {1}", lmatch, fmatch),
+            Message = String.Format("Activation: {0}  Settings: {1}", activationMatch, settingsMatch),
             Method = MethodBase.GetCurrentMethod().Name
         };
             _log.WriteError(le);
