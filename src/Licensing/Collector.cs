@@ -13,7 +13,7 @@ namespace Licensing
     public class Collector
     {
         private readonly XmlLogger _log = new XmlLogger(ClientId, AppId, "LogFile.xml");
-        #region rate variables
+        #region variables
         private const string AppId = "APP_ID_PLACEHOLDER";
         private const string ClientId = "CLIENT_ID_PLACEHOLDER";
         
