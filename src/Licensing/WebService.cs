@@ -121,12 +121,12 @@ namespace Licensing
                 response.Success = false;
                 RestClient client = new RestClient(ApiUrl);
                 request.Timeout = 15000;
-                IRestResponse<ResponseSet> response2 = client.Execute<ResponseSet>(request);
+                IRestResponse<ResponseSet> restResponse = client.Execute<ResponseSet>(request);
                 Console.WriteLine("Request Sent");
-                if (response2.Data != null)
+                if (restResponse.Data != null)
                 {
                     Console.WriteLine("Received Response");
-                    response = response2.Data;
+                    response = restResponse.Data;
                     Console.WriteLine(response.Message);
                     log.Write("Received Response " + response.Message);
                     if (String.Compare(response.Message, "Pong", StringComparison.Ordinal) == 0)
