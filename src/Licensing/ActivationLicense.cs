@@ -132,11 +132,11 @@ private const string Module = "ActivationLicense";
                     temp[7].Trim();
                     if (!String.IsNullOrEmpty(temp[7]))
                     {
-                        int test;
+                        int idActivation;
 
-                        if (int.TryParse(temp[7], out test))
+                        if (int.TryParse(temp[7], out idActivation))
                         {
-                            IdActivation = test;
+                            IdActivation = idActivation;
                         }
                         else
                         {
