@@ -1,4 +1,4 @@
-// A host program's part: calls the Security library once for each of its jobs.
+// A short host program: calls each part of the Security library once.
 using System;
 using Configurator;
 using Licensing;
